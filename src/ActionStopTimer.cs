@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class ActionStopTimer : ActionBase
+{
+    //--------------------------------------------------------------------------
+    protected override void  DoActionImpl( GameObject target )
+    {
+        target.SendMessage( "StopTimer" );
+    }
+}

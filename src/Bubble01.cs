@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class Bubble01 : MonoBehaviour {
+
+	public string Name ;
+}
