@@ -1,0 +1,7 @@
+public static class Logs
+{
+    public static string  Fmt( string format, params object[] args )
+    {
+        return string.Format( format, args );
+    }
+}
