@@ -315,7 +315,7 @@ public class SoundChannel2 : MonoBehaviour {
 
 
             this.EventHandlers.ForEach(handlerEntry => {
-                if (handlerEntry.Key == Sounds.SoundEvent.RepeatingFinished && handlerEntry.Value != null) {
+                if ((handlerEntry.Key == Sounds.SoundEvent.RepeatingFinished || handlerEntry.Key == Sounds.SoundEvent.Stoped) && handlerEntry.Value != null) {
                     handlerEntry.Value();
                 }
             });

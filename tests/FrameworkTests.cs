@@ -5,13 +5,6 @@ using InteractiveFramework;
 using UnityEngine;
 using Xunit;
 
-public class Receiver : MonoBehaviour
-{
-    public List<object> Got = new List<object>();
-
-    void Message(object value) { Got.Add(value); }
-}
-
 public class FrameworkTests : SceneTest
 {
     [Fact]

@@ -60,3 +60,12 @@ public class Probe : ActionBase
 
     protected override void DoActionImpl(GameObject target) { Targets.Add(target); }
 }
+
+/// <summary>Records the values of the messages it gets.</summary>
+public class Receiver : MonoBehaviour
+{
+    public List<object> Got = new List<object>();
+
+    void Message(object value) { Got.Add(value); }
+    void AttemptToStopSound(object clip) { Got.Add(clip); }
+}
