@@ -6,6 +6,9 @@ using UnityEngine;
 public static class Utils
 {
     //--------------------------------------------------------------------------
+    public static readonly Color  Transparent = new Color( 1f, 1f, 1f, 0f );
+
+    //--------------------------------------------------------------------------
     public static Hashtable  Hash( params object[] args )
     {
         var  table = new Hashtable();
@@ -65,6 +68,22 @@ public static class Utils
             }
         }
         return found.ToArray();
+    }
+
+    //--------------------------------------------------------------------------
+    // colours every sprite of the object and its children
+    public static void  SetColor( GameObject obj, Color color )
+    {
+        foreach ( var sprite in obj.GetComponentsInChildren<exSprite>( true ) )
+        {
+            sprite.color = color;
+        }
+    }
+
+    //--------------------------------------------------------------------------
+    public static Action<Color>  SetColor_Action( GameObject obj )
+    {
+        return color => SetColor( obj, color );
     }
 
     //--------------------------------------------------------------------------

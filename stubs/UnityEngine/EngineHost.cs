@@ -90,14 +90,10 @@ namespace UnityEngine
         /// <summary>Destroys every object (with their OnDisable and OnDestroy) and resets time, input, screen and application state.</summary>
         public static void Clear()
         {
-            foreach (var go in s_objects.ToArray())
+            while (s_objects.Count > 0)
             {
-                if (go.transform.parent == null)
-                {
-                    DestroyNow(go);
-                }
+                DestroyNow(s_objects[0].transform.root.gameObject);
             }
-            s_objects.Clear();
             s_coroutines.Clear();
             s_pendingDestroy.Clear();
             Frame = 0;

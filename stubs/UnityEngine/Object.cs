@@ -104,6 +104,7 @@ namespace UnityEngine
         }
 
         public Transform transform { get { return m_transform; } }
+        public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return m_activeSelf; } }
 
         public bool activeInHierarchy
@@ -309,6 +310,8 @@ namespace UnityEngine
                 EngineHost.ActiveStateChanged(gameObject, wasActive);
             }
         }
+
+        public Transform root { get { return m_parent == null ? this : m_parent.root; } }
 
         public int childCount { get { return m_children.Count; } }
         public Transform GetChild(int index) { return m_children[index]; }
