@@ -141,6 +141,7 @@ public class CObstacleLogic : ComponentBase
         OnRestart.Raise(gameObject);
 
         StopAllCoroutines();
+        m_gameStopped = false;
 
         GameObject[] respawnarray = GameObject.FindGameObjectsWithTag("Respawn");
 
