@@ -64,17 +64,8 @@ namespace GEvents
             List<MethodInfo>  methods;
             if ( m_handlerMethods.TryGetValue( type, out methods ) == false )
             {
-                methods = new List<MethodInfo>();
-                for ( var t = type ; t != null ; t = t.BaseType )
-                {
-                    foreach ( var m in t.GetMethods( BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly ) )
-                    {
-                        if ( m.IsDefined( typeof( EventHandlerAttribute ), false ) && m.GetParameters().Length == 1 )
-                        {
-                            methods.Add( m );
-                        }
-                    }
-                }
+                methods = InteractiveFramework.ReflectionHelper.MethodsWith( type, typeof( EventHandlerAttribute ) )
+                    .FindAll( m => m.GetParameters().Length == 1 );
                 m_handlerMethods.Add( type, methods );
             }
             return methods;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 
 namespace ND.ClientServer
@@ -48,19 +47,13 @@ namespace ND.ClientServer
         // the target's [ResponseHandler] methods, at any visibility, base classes too
         public void  Subscribe( object target )
         {
-            for ( var t = target.GetType() ; t != null ; t = t.BaseType )
+            foreach ( var m in InteractiveFramework.ReflectionHelper.MethodsWith( target.GetType(), typeof( ResponseHandlerAttribute ) ) )
             {
-                foreach ( var m in t.GetMethods( BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly ) )
-                {
-                    var  attr = (ResponseHandlerAttribute) Attribute.GetCustomAttribute( m, typeof( ResponseHandlerAttribute ) );
-                    if ( attr != null )
-                    {
-                        m_handlers.Add( new Handler {
-                            Command = CommandName( attr.Controller, attr.Action ),
-                            Call = (Action) m.CreateDelegate( typeof( Action ), target )
-                        } );
-                    }
-                }
+                var  attr = (ResponseHandlerAttribute) Attribute.GetCustomAttribute( m, typeof( ResponseHandlerAttribute ) );
+                m_handlers.Add( new Handler {
+                    Command = CommandName( attr.Controller, attr.Action ),
+                    Call = (Action) m.CreateDelegate( typeof( Action ), target )
+                } );
             }
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace InteractiveFramework
 {
@@ -26,6 +27,24 @@ namespace InteractiveFramework
                 }
             }
             return editors;
+        }
+
+        //----------------------------------------------------------------------
+        // the methods of the type and its base classes, at any visibility, that carry the attribute
+        public static List<MethodInfo>  MethodsWith( Type type, Type attribute )
+        {
+            var  methods = new List<MethodInfo>();
+            for ( var  t = type ; t != null ; t = t.BaseType )
+            {
+                foreach ( var  m in t.GetMethods( BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly ) )
+                {
+                    if ( m.IsDefined( attribute, false ) )
+                    {
+                        methods.Add( m );
+                    }
+                }
+            }
+            return methods;
         }
     }
 }
