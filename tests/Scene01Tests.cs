@@ -13,7 +13,7 @@ public class Scene01Tests : PageTest
         jackLogic.MoveTime = 0.5f;
         var help = Attach(jackLogic.OnShowHelp);
         var jackIdle = Attach(jackLogic.OnIdle);
-        var mother = Body("mother", new Vector3(-400, 0, 0), 50, typeof(MotherLogicS1));
+        var mother = Body("mother", new Vector3(-400, 0, 0), 50, typeof(MotherLogicS1), typeof(TouchEvents));
         jack.collider.enabled = mother.collider.enabled = false;
         var logic = mother.GetComponent<MotherLogicS1>();
         logic.Jack = jack;
@@ -35,10 +35,11 @@ public class Scene01Tests : PageTest
         var idle = Attach(logic.OnIdle);
         Wire(logic.OnGetCarrot, mother, "ThrowCarrot");
         Wire(logic.OnShowCarrot, mother, "NextCarrot");
+        Wire(mother.GetComponent<TouchEvents>().OnTouched, mother, "Touch");
 
         TellerDone();
         Assert.True(mother.collider.enabled && jack.collider.enabled);
-        mother.SendMessage("Touch");
+        Tap(mother.transform.position);
         Assert.Equal(new[] { mother }, got.Targets);
         Assert.Equal(new[] { logic.SourceCarrots[0].Carrot }, hidden.Targets);
         Assert.False(mother.collider.enabled);
@@ -58,7 +59,7 @@ public class Scene01Tests : PageTest
         Assert.Equal(1, jackIdle.Count);
         Assert.True(mother.collider.enabled && jack.collider.enabled);
 
-        mother.SendMessage("Touch");
+        Tap(mother.transform.position);
         EngineHost.Run(1.7f);
         Assert.Equal(1, help.Count);
         Assert.Equal(new[] { logic.SourceCarrots[0].CollectedCarrot, logic.SourceCarrots[1].CollectedCarrot }, collected.Targets);

@@ -17,8 +17,9 @@ public class Scene11Tests : PageTest
         var buttons = new List<GameObject>();
         for (var a = Act.TREE; a < Act.NONE; ++a)
         {
-            var b = Body(a.ToString(), new Vector3(100 * (int)a, -300, 0), 50, typeof(exSprite), typeof(ActionTouchActionButton));
+            var b = Body(a.ToString(), new Vector3(100 * (int)a, -300, 0), 50, typeof(exSprite), typeof(ActionTouchActionButton), typeof(TouchEvents));
             b.GetComponent<ActionTouchActionButton>().Action = a;
+            b.GetComponent<TouchEvents>().OnTouched.AttachedActions.Add(b.GetComponent<ActionTouchActionButton>());
             buttons.Add(b);
             entries.Add(new CAnimationEvents.EventEntry { EventName = a + "_HIDE" });
         }
@@ -29,7 +30,7 @@ public class Scene11Tests : PageTest
         logic.Personage = jack.gameObject;
         var (good, bad, finish) = (Attach(logic.OnGoodAction), Attach(logic.OnBadAction), Attach(logic.OnFinish));
         host.SetActive(true);
-        void Touch(Act a) { buttons[(int)a].GetComponent<ActionTouchActionButton>().DoAction(null); }
+        void Touch(Act a) { Tap(buttons[(int)a].transform.position); }
         void Done() { host.SendMessage("AnimationComplete"); }
         int[] Counts(Probe[] probes) { return probes.Select(p => p.Count).ToArray(); }
         void Lit(float a) { Assert.All(buttons, b => Assert.Equal((a, a == 1), (b.GetComponent<exSprite>().color.a, b.collider.enabled))); }
