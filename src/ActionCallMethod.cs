@@ -153,6 +153,7 @@ public class ActionCallMethod : ActionBase
     public void  SetUsedType( System.Type t )
     {
         UsedType.SetType( t );
+        MethodName = string.Empty;
         var  sm = SuitableMethods;
         SetMethod( sm.Length <= 0 ? string.Empty : sm[ 0 ] );
     }

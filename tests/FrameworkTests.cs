@@ -116,6 +116,13 @@ public class FrameworkTests : SceneTest
         action.DoAction(null);
 
         AssertLogged("There is no 'TextHolder' objects in current scene.");
+
+        action.SetUsedType(typeof(Sounds.StopChannel));
+        action.SetUsedType(typeof(Sounds.StartSound));
+        Assert.Equal(new[] { "channel", "sound" }, action.CallParameters.Select(p => p.Name));
+        // StartSound.Call is called: its event has no handler here
+        var e = Assert.Throws<System.Reflection.TargetInvocationException>(() => action.DoAction(null));
+        Assert.Contains("Sounds.StartSound", e.InnerException.Message);
     }
 
     [Fact]
