@@ -123,7 +123,7 @@ public class ActionCallMethod : ActionBase
             && string.IsNullOrEmpty( MethodName ) == false )
         {
             System.Type  realType = UsedType.GetRealType();
-            var  mi = realType.GetMethod( MethodName );
+            var  mi = realType.GetMethod( MethodName, CallParameters.ConvertAll( p => p.GetParam().GetType() ).ToArray() );
             if ( mi == null )
             {
                 throw new System.InvalidOperationException( string.Format(
@@ -183,6 +183,7 @@ public class ActionCallMethod : ActionBase
 
         ParameterEntry  param = new ParameterEntry {
             Name = paramInfo.Name,
+            ParameterType = ParameterType.Unknown,
         };
 
         if ( realType == typeof( Int32 ) )
@@ -223,7 +224,7 @@ public class ActionCallMethod : ActionBase
         if ( string.IsNullOrEmpty( methodName ) == false )
         {
             System.Type  realType = UsedType.GetRealType();
-            var  mi = realType.GetMethod( methodName );
+            var  mi = GetSuitableMethods( realType ).Find( m => m.Name == methodName );
             
             if ( mi == null )
             {

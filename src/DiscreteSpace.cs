@@ -54,7 +54,7 @@ public static class DiscreteSpaceUtils
 
         float y = worldBounds.min.y;
         
-        for (int j = 0; j < cellsYCount - 1; ++j)
+        for (int j = 0; j < cellsYCount; ++j)
         {
             float x = worldBounds.min.x;
          

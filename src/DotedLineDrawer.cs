@@ -152,6 +152,6 @@ public class DotedLineDrawer : MonoBehaviour
             curPos = curPos + dn * (dotSize + SpaceBetweenDots);
 
         } 
-        while (md < mn);
+        while (md < mn && (curPos - pos1).magnitude <= mn);
     }
 }

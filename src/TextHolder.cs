@@ -54,7 +54,7 @@ public class TextHolder : ComponentBase
 		{
 			String text = Text.text;
 
-			if ((byte)text[0] == 0xFF)
+			if (text.Length > 0 && (byte)text[0] == 0xFF)
 				text = text.Substring(1);
 				
 			ParseText (text);	
@@ -127,7 +127,10 @@ public class TextHolder : ComponentBase
 				if(m_currentLineName != String.Empty) 
 				{
 					m_currentLineValue = m_currentLineValue.TrimEnd(trimChars);
-					m_text.Add(m_currentLineName, m_currentLineValue);
+					if(!m_text.ContainsKey(m_currentLineName))
+						m_text.Add(m_currentLineName, m_currentLineValue);
+					else
+						Debug.LogError(Logs.Fmt("Text key duplication [{0}]", m_currentLineName));
 				}
 				
 				m_currentLineValue = String.Empty;
@@ -136,7 +139,8 @@ public class TextHolder : ComponentBase
 				optLine = optLine.TrimStart(new Char[] {' '});
 				
 				ParseTextOpt(optLine);
-				m_textOptions.Add(m_currentLineName, m_currentOptions);
+				if(!m_textOptions.ContainsKey(m_currentLineName))
+					m_textOptions.Add(m_currentLineName, m_currentOptions);
 			}
 			else
 			{

@@ -142,6 +142,9 @@ public class FrameworkTests : SceneTest
         Assert.Contains("TextHolder", names);
         Assert.Contains("UnityEngine.Mathf", names);
         Assert.Equal(names.OrderBy(n => n), names);
+        action.SetUsedType(typeof(Mathf));
+        Assert.Equal("Abs", action.MethodName);
+        action.DoAction(null);
 
         Assert.Throws<ArgumentException>(() => action.SetMethod("NoSuchMethod"));
         Assert.Throws<ArgumentException>(() => action.SetUsedType(typeof(string)));
@@ -279,18 +282,18 @@ public class FrameworkTests : SceneTest
         var style = DotedLineDrawer.DefaultLine(10, 20, Color.white);
         line.SetLine(Vector3.zero, new Vector3(100, 0, 0), style);
         var dots = go.GetComponentsInChildren<MeshRenderer>();
-        Assert.Equal(new[] { 0, 25, 45, 61, 76, 91, 106 }, dots.Select(d => Mathf.RoundToInt(d.transform.position.x)));
+        Assert.Equal(new[] { 0, 25, 45, 61, 76, 91 }, dots.Select(d => Mathf.RoundToInt(d.transform.position.x)));
         Assert.Equal(20, dots[0].transform.localScale.x);
         Assert.Equal(0.9f, dots[0].material.color.a, 3);
         Assert.Same(texture, dots[0].material.mainTexture);
 
         line.SetLine(Vector3.zero, new Vector3(100, 0, 0), style);
-        Assert.Equal(7, go.transform.childCount);
+        Assert.Equal(6, go.transform.childCount);
         line.ClearLine();
         Assert.Empty(go.GetComponentsInChildren<MeshRenderer>());
         line.SetLine(Vector3.zero, new Vector3(0, 30, 0), style);
-        Assert.Equal(3, go.GetComponentsInChildren<MeshRenderer>().Length);
-        Assert.Equal(7, go.transform.childCount);
+        Assert.Equal(2, go.GetComponentsInChildren<MeshRenderer>().Length);
+        Assert.Equal(6, go.transform.childCount);
     }
 
     class OtherSpace : DiscreteSpace { }
@@ -306,6 +309,7 @@ public class FrameworkTests : SceneTest
 
         Assert.Equal(new Rect(-512, -384, 256, 256), cells[0]);
         Assert.Equal(4, cells.Count(c => c.y == -384));
+        Assert.Equal(12, cells.Count);
         Assert.All(cells, c => Assert.True(c.xMin >= -512 && c.xMax <= 512 && c.yMin >= -384 && c.yMax <= 384));
         Assert.Throws<ArgumentException>(() => DiscreteSpaceUtils.GenerateCells(new OtherSpace(), r => r));
     }
