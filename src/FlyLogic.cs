@@ -97,6 +97,7 @@ public class FlyLogic : ComponentBase
 	
 	private void YouKilled()
 	{
+		StopAllCoroutines();
 		collider.enabled = false;
 		Vector3 upconner = transform.position;
 		upconner.y += 25f;

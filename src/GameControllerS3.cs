@@ -86,6 +86,7 @@ public class GameControllerS3 : ComponentBase
         StopAllCoroutines();
         iTween.Stop(Buttons.GetWater);
         Buttons.GetWater.transform.localScale = Vector3.one;
+        Buttons.GetWater.collider.enabled = false;
 
         m_currentState = BucketState.None;
 
@@ -105,6 +106,7 @@ public class GameControllerS3 : ComponentBase
             StopAllCoroutines();
             iTween.Stop(Buttons.GetWater);
             Buttons.GetWater.transform.localScale = Vector3.one;
+            Buttons.GetWater.collider.enabled = false;
         }
         if (m_currentState != BucketState.Down)
         {

@@ -56,7 +56,7 @@ public class RunnerIndicatorLogic : ComponentBase
 	
 	private void IncreaseSpeed()
 	{
-		iTween.Stop(gameObject);
+		iTween.Stop(Runner);
 		
 		TimeCicle /= TimeCicleIncrease;
 		Runner.transform.position = LowerBoard.position;

@@ -64,6 +64,14 @@ public class Scene03Tests : PageTest
         Assert.Equal(new[] { b.Up, b.Down }, off.Targets);
         Assert.Equal(new[] { c.gameObject }, earth.Targets);
         Assert.Equal("next", Assert.Single(c.Girls).name);
+        Assert.False(b.GetWater.collider.enabled);
         Assert.Equal(new[] { 1f, 1, 1 }, new[] { v(), qteFail.Count, gets.Count });
+
+        touch("TouchDown", 1.1f);
+        touch("TouchUp", 0.55f);
+        touch("TouchUp", 0.55f);
+        Assert.True(b.GetWater.collider.enabled);
+        touch("TouchDown", 0);
+        Assert.False(b.GetWater.collider.enabled);
     }
 }

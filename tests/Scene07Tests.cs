@@ -51,6 +51,13 @@ public class Scene07Tests : PageTest
         Assert.True(fly.collider.enabled);
         EngineHost.Run(0.4f);
         Assert.Equal(200, fly.transform.position.y);
+        tail.transform.position = fly.transform.position;
+        EngineHost.Step();
+        tail.transform.position = new Vector3(500, 0, 0);
+        EngineHost.Run(1.5f);
+        Assert.False(fly.collider.enabled);
+        fly.SendMessage("Restart");
+        EngineHost.Run(0.4f);
         EngineHost.Run(1);
         Assert.True(fly.transform.position.y < 190);
         Assert.Equal(1, help.Count);
