@@ -52,6 +52,11 @@ public class ActionPlaySound2 : ActionBase
 		var  evt = new Sounds.StartSound { Channel = Channel, Sound = Sound, Repeats = Repeats };
         var  suid = GEvents.FuncEvent<Sounds.StartSound, Sounds.SoundUid>.Call( evt );
 
+        if ( suid.IsEmpty )
+        {
+            return;
+        }
+
         if ( m_currentSounds.Contains( suid ) == false )
         {
             m_currentSounds.Add( suid );

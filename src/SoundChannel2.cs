@@ -203,8 +203,8 @@ public class SoundChannel2 : MonoBehaviour {
         }
 
         public float Pitch {
-            get { return this.Sound.Pitch; }
-            set { this.Sound.Pitch = value; }
+            get { return this.Source.pitch; }
+            set { this.Source.pitch = value; }
         }
 
         private float TargetVolume { get { return this.m_baseVolume * this.m_channel.Volume; } }
@@ -243,12 +243,6 @@ public class SoundChannel2 : MonoBehaviour {
 
         private IEnumerator Processing(int repeatsCount) {
             int repeat = 0;
-
-            var soundStarted = new Sounds.SoundStarted();
-            soundStarted.Channel = this.m_channel.ChannelName;
-            soundStarted.SoundUid = this.PlaybackUid;
-
-            GEvents.ActionEvent<Sounds.SoundStarted>.Call(soundStarted);
 
             Func<bool> continueLoop = () => {
                 return (repeatsCount < 0)   //always continue (if loops count is negative constant then play forever)

@@ -344,6 +344,15 @@ public class SoundSource2 : MonoBehaviour
                 Pitch = Pitch
             });
 
+            if (soundUid.IsEmpty)
+            {
+                if (stopedCallback != null)
+                {
+                    stopedCallback();
+                }
+                return;
+            }
+
             m_soundUids.Add(soundUid);
             Sounds.SetSoundEventHandler.Call(soundUid, Sounds.SoundEvent.Stoped, () =>
             {

@@ -68,4 +68,5 @@ public class Receiver : MonoBehaviour
 
     void Message(object value) { Got.Add(value); }
     void AttemptToStopSound(object clip) { Got.Add(clip); }
+    [GEvents.EventHandler] void Started(Sounds.SoundStarted e) { Got.Add(e.SoundUid); }
 }

@@ -55,8 +55,10 @@ public class SoundTests : SceneTest
         var channel = SoundScene("fx")[0];
         var source = Source("fx", "one", 2);
         int stopped = 0;
+        var started = Make("started", typeof(AutoSubscriber), typeof(Receiver)).GetComponent<Receiver>();
 
         source.Play(() => ++stopped);
+        Assert.Single(started.Got);
         EngineHost.Run(1.5f, 0.1f);
         Assert.True(source.IsPlaying);
         Assert.Same(One, Playing(channel).clip);
@@ -174,6 +176,7 @@ public class SoundTests : SceneTest
         control.Pitch = 2f;
         Assert.Equal(0.5f, Playing(channels[0]).volume);
         Assert.Equal(2f, control.Pitch);
+        Assert.Equal(2f, Playing(channels[0]).pitch);
         Assert.Equal("Sound (one): played = True", Sounds.GetSoundInfo.Call(uid).ToString());
 
         Sounds.StopChannel.Call("fx");
@@ -195,6 +198,17 @@ public class SoundTests : SceneTest
         Assert.True(Start("fx", "unknown").IsEmpty);
         AssertLogged("Sound session not started on 'fx' for 'unknown'");
         Assert.Null(Playing(channel));
+        var source = Source("nowhere", "one");
+        int stopped = 0;
+        source.Play(() => ++stopped);
+        Assert.False(source.IsPlaying);
+        Assert.Equal(1, stopped);
+        var action = PlayAction("nowhere", "one");
+        action.DoAction(null);
+        action.DoAction(null);
+        Assert.DoesNotContain(Logs, l => l.Contains("multiple sounds"));
+        Assert.False(Sounds.SoundUid.Empty == null);
+        Sounds.StopSound.Call(new Sounds.StopSound());
 
         EngineHost.Clear();
         var e = Assert.Throws<InvalidOperationException>(() => Start("fx", "one"));

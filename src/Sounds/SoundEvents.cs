@@ -133,16 +133,16 @@ namespace Sounds {
         public static SoundUid Empty { get { return m_empty; } }
 
         public static bool operator ==(SoundUid uid1, SoundUid uid2) {
-            return (uid1.m_uid == uid2.m_uid);
+            return ReferenceEquals(uid1, null) || ReferenceEquals(uid2, null) ? ReferenceEquals(uid1, uid2) : (uid1.m_uid == uid2.m_uid);
         }
 
         public static bool operator !=(SoundUid uid1, SoundUid uid2) {
-            return (uid1.m_uid != uid2.m_uid);
+            return !(uid1 == uid2);
         }
 
         
         public static implicit operator Guid(SoundUid uid) {
-            return uid.m_uid;
+            return ReferenceEquals(uid, null) ? Guid.Empty : uid.m_uid;
         }
     }
 
