@@ -119,6 +119,8 @@ public class UIOtherGamesPanel : iTweenHelper
     
     bool tweenIsProcessed ;
     
+    int m_fade ;
+    
     void Start()
     {
         m_initialPosition = transform.localPosition.x ;
@@ -139,9 +141,11 @@ public class UIOtherGamesPanel : iTweenHelper
     {
         float from = Scrollbar.alpha ;
         float to = show ? 1f : 0f ;
+        int fade = ++ m_fade ;
         
         Singleton<CoroutineHost>.Instance.StartCoroutine( MotionHelper.ChangeLinear(from, to, show ? 0.2f : 0.2f, MotionHelper.GetRealtimeDelta(), a => {
-            Scrollbar.alpha = a ;
+            if ( fade == m_fade )
+                Scrollbar.alpha = a ;
         })) ;
     }
     
@@ -167,7 +171,7 @@ public class UIOtherGamesPanel : iTweenHelper
         float max = m_initialPosition - MaxIconIndex * m_hostPanel.IconOffset ;
         
         float x = Mathf.Clamp(transform.localPosition.x + delta.x, max, min) ;
-        transform.localPosition = new Vector3(x, 0f) ;
+        transform.localPosition = new Vector3(x, transform.localPosition.y, transform.localPosition.z) ;
         
         if ( delta.x != 0 )
             m_lastOffset = delta.x ;
@@ -321,7 +325,7 @@ public class UIOtherGamesPanel : iTweenHelper
         
         if ( Scrollbar.alpha > 0f ) {
             float alignedMin = - m_initialPosition ;
-            float alignedMax = MaxIconIndex * m_hostPanel.IconOffset ;
+            float alignedMax = MaxIconIndex * m_hostPanel.IconOffset - m_initialPosition ;
             float cur = Mathf.Clamp(Mathf.Abs(transform.localPosition.x), alignedMin, alignedMax) ;
             
             Scrollbar.value = 1 - (Mathf.Abs(alignedMax - cur) / Mathf.Abs(alignedMax - alignedMin)) ;
