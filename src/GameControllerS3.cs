@@ -124,7 +124,7 @@ public class GameControllerS3 : ComponentBase
                                         "time", Well.BucketDownTime * startVlue,
                                         "easetype", iTween.EaseType.linear,
                                         "onupdate", "OnWellUpdate",
-                                        "onupdateﾟtarget", gameObject,
+                                        "onupdatetarget", gameObject,
                                         "oncomplete", "OnBucketDownComplete",
                                         "oncompletetarget", gameObject));
     }
@@ -151,7 +151,7 @@ public class GameControllerS3 : ComponentBase
                                         "time", Well.BucketUpTime * ((1 - startValue >= Well.BucketUpStep) ? 1.0f : (1 - startValue) / Well.BucketUpStep),
                                         "easetype", iTween.EaseType.linear,
                                         "onupdate", "OnWellUpdate",
-                                        "onupdateﾟtarget", gameObject,
+                                        "onupdatetarget", gameObject,
                                         "oncomplete", "OnBucketUpComplete",
                                         "oncompletetarget", gameObject));
     }
