@@ -175,8 +175,8 @@ public class GameControllerS3 : ComponentBase
 
         Buttons.Up.SendMessage("ShowHelp");
 
-        Well.BucketFull.color = new Color(1,1,1,1);
-        Well.BucketEmpty.color = new Color(1,1,1,0);
+        Well.BucketFull.color = Color.white;
+        Well.BucketEmpty.color = Utils.Transparent;
     }
 
     void OnBucketUpComplete()
