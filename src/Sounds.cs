@@ -14,7 +14,7 @@ public class SoundManager2 : MonoBehaviour
 	// define default sound effect to play
 	public AudioClip DefaultSound;
 	
-	// ïàðàìåòð îïðåäåëÿåò, íà ñêîëüêî äåøåâëå ñòàíîâèòñÿ çâóê, åñëè îí èãðàåò íà êàêîì-ëèáî âòîðîñòåïåííîì êàíàëå, åñëè ãðîìêèé êàíàë ïåðåêëþ÷èëñÿ
+	// параметр определяет, на сколько дешевле становится звук, если он играет на каком-либо второстепенном канале, если громкий канал переключился
 	public float AttenuationFactor = 0.15f;
 	
 	/// <summary>
