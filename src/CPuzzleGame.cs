@@ -284,18 +284,18 @@ public class CPuzzleGame : ComponentBase
     {
         OnCellSwapped.Raise(gameObject);
 
-        bool completed = false;
+        bool hasMisplacedCell = false;
 
         for (int i = 0; i < m_correctArray.Length; i++)
         {
             if (m_correctArray[i].CellIndex != i)
             {
-                completed = true;
+                hasMisplacedCell = true;
                 break;
             }
         }
 
-        if (!completed)
+        if (!hasMisplacedCell)
         {
             StartCoroutine(Finalize_Routine());
         }
