@@ -265,14 +265,14 @@ public class ActionCallMethod : ActionBase
         var  mset = t.GetMethods( BindingFlags.Static|BindingFlags.Public|BindingFlags.InvokeMethod );
         if ( mset.Length > 0 )
         {
-            var  isSetter = new Predicate<MethodInfo>(
+            var  isAccessor = new Predicate<MethodInfo>(
                 (MethodInfo m) => {
                     return m.IsSpecialName && ( m.Name.StartsWith( "get_" ) || m.Name.StartsWith( "set_" ) );
                 } );
 
             foreach ( var  mi in mset )
             {
-                if ( isSetter( mi ) == false && CanCall( mi ) )
+                if ( isAccessor( mi ) == false && CanCall( mi ) )
                 {
                     methods.Add( mi );
                 }
