@@ -97,9 +97,7 @@ public class RogueLogic : ComponentBase
             HelpHand.transform.localScale = new Vector3(0.5f,0.5f,1);
             Vector3 pos = HelpHand.transform.position;
 
-            Vector3 dummyPos = Dummy_Help.position;
-
-            pos.x = dummyPos.x;
+            pos.x = Dummy_Help.position.x;
             pos.y = Dummy_Help.position.y;
             HelpHand.transform.position = pos;
 
